@@ -1,0 +1,30 @@
+using Photon.Deterministic;
+using Quantum.Collections;
+
+namespace Quantum {
+  /// <summary>
+  /// This class defines the FollowAction state for the FSM system, representing the action of chasing a character in the finite state machine (FSM) hierarchy.
+  /// </summary>
+  [System.Serializable]
+  public partial class FollowAction : Action {
+    /// <summary>
+    /// Called when the FollowAction state is initially entered, this method is left empty as there's no additional action required at the start of this state.
+    /// </summary>
+    /// <param name="f">The game frame.</param>
+    /// <param name="character">The character's data.</param>
+    public override unsafe void BeginActing(Frame f, Character* character) {
+      
+    }
+
+    /// <summary>
+    /// As the FollowAction action is active, it invokes the 'Chase' method to handle the action of chasing a character.
+    /// </summary>
+    /// <param name="f">The game frame.</param>
+    /// <param name="character">The character's data.</param>
+    public override unsafe void Act(Frame f, Character* character) {
+      // Chase is defined in another part of this partial class.
+      Chase(f, character);
+    }
+
+  }
+}

@@ -1,0 +1,53 @@
+using Photon.Deterministic;
+using System;
+
+namespace Quantum
+{
+    /// <summary>
+    /// Puts the lava debuff on a living character touching a static collider tagged "Lava", at most
+    /// one copy at a time.
+    /// </summary>
+    public class LavaSystem : SystemBase, ISignalOnTriggerStatic
+    {
+        public unsafe void OnTriggerStatic(Frame f, StaticCollisionInfo info)
+        {
+            if ((f.Global->State != GameState.Gaming) && (f.Global->State != GameState.Connecting))
+                return;
+
+            if (info.StaticData.Tag != "Lava")
+                return;
+            var entityIndex = info.Entity->EntityRef.Type;
+            if (entityIndex != EntityTypes.Character) 
+                return;
+
+            var character = f.GetCharacter((EntityRefCharacter)info.Entity->EntityRef);
+            if (character->IsDead)
+                return;            
+
+            // Walks the applied-buff list to check for the lava debuff, so a character standing on
+            // lava is not given it again every frame.
+            var flag = false;
+            var buffRef = character->Statistic.AppliedBuffs.Head;
+            while (buffRef != EntityRefBuff.None)
+            {
+                var buff = f.GetBuff(buffRef);
+                if (buff->BuffSpec.Guid == f.RuntimeConfig.LavaDebuff.Guid)
+                {
+                    flag = true;
+                    break;
+                }
+                buffRef = buff->NextBuffRef;
+            }
+
+            if (!flag)
+            {
+                f.Signals.ApplyBuff(f.RuntimeConfig.LavaDebuff, character->Transform2D.Position, character, character);
+            }
+        }
+
+        public override void Update(Frame f)
+        {
+
+        }
+    }
+}
