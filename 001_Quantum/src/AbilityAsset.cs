@@ -50,6 +50,15 @@ namespace Quantum
 
 			return value;
 		}
+
+		/// <summary>
+		/// The value is computed from the source's statistic; the target's vital takes it through the ControlVital signal.
+		/// </summary>
+		public override unsafe void ApplyToTarget(Frame f, FPVector2 affectPosition, Character* sourceCharacter, Character* targetCharacter)
+		{
+			FP value = ValueToApply(f, &sourceCharacter->Statistic, out bool isCritical);
+			f.Signals.ControlVital(sourceCharacter, targetCharacter, TargetVital, ControlType, value, isCritical, false);
+		}
 	}
 
 	[System.Serializable]
@@ -325,7 +334,7 @@ namespace Quantum
 		{
 			// Only checks the main resource and consumes nothing. A cost exactly equal to the
 			// current value counts as enough.
-			return statistic->BaseStats((int)statistic->CharacterStatistic.MainResourceName)->FinalValue >=
+			return statistic->BaseStats((int)statistic->CharacterStatistic.MainResourceName)->CurrentValue >=
 				ResourceToConsume(statistic);
 		}
 

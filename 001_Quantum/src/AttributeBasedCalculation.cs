@@ -23,7 +23,7 @@ namespace Quantum
       FP value = 0;
 
       // Get the attribute value
-      Attribute* attribute = statistic->BaseAttributes[(int)AttributeToUseCalculation];
+      Attribute* attribute = statistic->BaseAttributes((int)AttributeToUseCalculation);
 
       // Modify the final value based on the calculation method
       if (method == CalculationMethod.Additive) {

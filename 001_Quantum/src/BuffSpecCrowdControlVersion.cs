@@ -90,7 +90,7 @@ namespace Quantum {
       character->DynamicBody.Velocity = FPVector2.Zero;
 
       // Each point of Resistance cuts 1% of the force. Example: Resistance 30 gives 0.70.
-      FP resistance = 1 - (character->Statistic.BaseStats[(int)StatName.Resistance]->FinalValue * FP._0_01);
+      FP resistance = 1 - (character->Statistic.BaseStats((int)StatName.Resistance)->FinalValue * FP._0_01);
       // Floor of 20% means even very high resistance, such as 100, leaves a fifth of the push.
       if (resistance < FP._0_20) resistance = FP._0_20;
 

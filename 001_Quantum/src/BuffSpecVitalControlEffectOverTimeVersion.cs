@@ -35,6 +35,32 @@ namespace Quantum {
     /// <returns> Returns the combined values to compute the targeted Statistics.</returns>
     public abstract unsafe FP CalculateTotalValue(Statistic* baseStatistic);
     /// <summary>
+    /// Effect-over-time objective, scheduled like BuffApplicationEffectOverTimerBuffSpec; the amount per tick is fixed here from the source's statistic.
+    /// </summary>
+    public override unsafe void AllocateBuffData(Frame f, Buff* buff) {
+      buff->Fields.AffectedBuffObjective.ObjectiveType = BuffObjectiveType.EffectOverTime;
+      Character* character = f.GetCharacter(buff->Source);
+
+      buff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.ExecuteImmediate = ExecuteImmediate;
+      buff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.TotalTick = Tick;
+      buff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.TimesBetweenTicks = Duration / Tick;
+      buff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks = 0;
+      buff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.ElapsedTime = 0;
+      buff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.AmountPerTick = CalculateTotalValue(&character->Statistic);
+    }
+    /// <summary>
+    /// The larger amount per tick wins, the incoming one computed from its source's statistic; ties favour the incoming buff.
+    /// </summary>
+    public override unsafe bool IsSuperior(Frame f, Buff* orgBuff, BuffSpec comparisonBuffSpec, Character* comparisonBuffSpecSource) {
+      // With a mismatched spec type the error is logged and the existing buff is kept.
+      if (!(comparisonBuffSpec is VitalControlEffectOverTimeBuffSpec)) {
+        Log.Error($"Cannot compare Buff {comparisonBuffSpec.Guid}({comparisonBuffSpec.GetType()}) with {Guid}({GetType()})");
+        return true;
+      }
+
+      return orgBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.AmountPerTick > ((VitalControlEffectOverTimeBuffSpec)comparisonBuffSpec).CalculateTotalValue(&comparisonBuffSpecSource->Statistic);
+    }
+    /// <summary>
     /// Nothing happens on apply; the effect comes only from UpdateEffect.
     /// </summary>
     public override unsafe void ApplyToCharacter(Frame f, Buff* buff) {

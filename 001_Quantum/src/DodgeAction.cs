@@ -23,9 +23,27 @@ namespace Quantum {
     /// <param name="f">The game frame.</param>
     /// <param name="character">The character's data.</param>
     public override unsafe void Act(Frame f, Character* character) {
-      // Dodge is defined in another part of this partial class and picks its destination from
-      // ArenaEdgePositions.
+      // Dodge is defined below and picks its destination from ArenaEdgePositions.
       Dodge(f, character);
+    }
+
+    /// <summary>
+    /// Seconds after which a dodge ends even if its edge position was not reached.
+    /// </summary>
+    private const int MAX_DODGE_TIME = 3;
+
+    /// <summary>
+    /// Runs to a random edge position picked on the dodge's first tick. DodgeTime counts the seconds spent and turns negative, ending the dodge,
+    /// once the agent has arrived (it stops there) or MAX_DODGE_TIME has passed.
+    /// </summary>
+    private unsafe void Dodge(Frame f, Character* character) {
+      if (character->DodgeTime == FP._0) {
+        character->NavMeshAgent.SetTarget(ArenaEdgePositions[f.RNG->Next(0, ArenaEdgePositions.Length)]);
+      }
+      character->DodgeTime += f.DeltaTime;
+      if (!character->NavMeshAgent._active || character->DodgeTime > MAX_DODGE_TIME) {
+        character->DodgeTime = -1;
+      }
     }
 
     /// <summary>

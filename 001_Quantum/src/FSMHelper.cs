@@ -19,5 +19,25 @@ namespace Quantum
     /// every frame.
     /// </summary>
     public static FP ATTACKABLE_DISTANCE = FP._8;
+
+    /// <summary>
+    /// Finds the nearest other character that is not dead, or null (with distance zero) when there is none.
+    /// </summary>
+    public static unsafe Character* GetClosestCharacter(Frame f, Character* character, out FP distance) {
+      Character* closest = null;
+      distance = 0;
+      var iterator = f.GetAllCharacters();
+      while (iterator.Next()) {
+        Character* other = iterator.Current;
+        if (other == character || other->IsDead)
+          continue;
+        FP otherDistance = Distance(character, other);
+        if (closest == null || otherDistance < distance) {
+          closest = other;
+          distance = otherDistance;
+        }
+      }
+      return closest;
+    }
   }
 }

@@ -22,8 +22,20 @@ namespace Quantum {
     /// <param name="f">The game frame.</param>
     /// <param name="character">The character's data.</param>
     public override unsafe void Act(Frame f, Character* character) {
-      // Chase is defined in another part of this partial class.
+      // Chase is defined below.
       Chase(f, character);
+    }
+
+    /// <summary>
+    /// Aims the nav agent at the closest character every NavMeshUpdateRatio seconds, and at once when the agent has stopped.
+    /// </summary>
+    private unsafe void Chase(Frame f, Character* character) {
+      if (character->NavMeshTimeCounter >= character->NavMeshUpdateRatio || !character->NavMeshAgent._active) {
+        FP distance;
+        // Like LookAction, this assumes another living character exists.
+        character->NavMeshAgent.SetTarget(FSMHelper.GetClosestCharacter(f, character, out distance)->Transform2D.Position);
+        character->NavMeshTimeCounter = 0;
+      }
     }
 
   }

@@ -20,5 +20,14 @@ namespace Quantum {
       // Returns `true` if any character is within attack range, false otherwise.
       return inAttackRange;
     }
+
+    /// <summary>
+    /// The closest living character is in attack range within FSMHelper.ATTACKABLE_DISTANCE, the range RevengeDecision also uses.
+    /// </summary>
+    private unsafe bool CheckIfInAttackRange(Frame f, Character* character) {
+      FP distance;
+      Character* enemy = FSMHelper.GetClosestCharacter(f, character, out distance);
+      return enemy != null && distance <= FSMHelper.ATTACKABLE_DISTANCE;
+    }
   }
 }

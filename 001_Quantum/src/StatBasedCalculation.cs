@@ -23,7 +23,7 @@ namespace Quantum
       FP value = 0;
 
       // Get the statistic value
-      Stat* stat = statistic->BaseStats[(int)StatToUseCalculation];
+      Stat* stat = statistic->BaseStats((int)StatToUseCalculation);
 
       // Modify the final value based on the calculation method
       if (method == CalculationMethod.Additive) {

@@ -42,6 +42,20 @@ namespace Quantum {
     }
 
     /// <summary>
+    /// Adds the buff's modifiers, times its stacks, to the target's statistic.
+    /// </summary>
+    public override unsafe void ApplyToCharacter(Frame f, Buff* buff) {
+      ApplyBuffValues(buff, &f.GetCharacter(buff->Target)->Statistic, false);
+    }
+
+    /// <summary>
+    /// Takes the buff's modifiers, times its stacks, back off the target's statistic.
+    /// </summary>
+    public override unsafe void RemoveFromCharacter(Frame f, Buff* buff) {
+      ApplyBuffValues(buff, &f.GetCharacter(buff->Target)->Statistic, true);
+    }
+
+    /// <summary>
     /// Calculates buff effect based on buff status and then modifies the victim's character stats and attributes.
     /// </summary>
     /// <param name="buff">Represents instance of the buff to be applied.</param>
@@ -57,25 +71,25 @@ namespace Quantum {
         FP modifyAmount = isRemoval ? -buffStatData.BaseValue * buff->StackAmount : buffStatData.BaseValue * buff->StackAmount;
         // A negative-influence buff flips the sign, so a debuff with BaseValue 5 subtracts 5 per
         // stack.
-        targetStatistic->BaseStats[(int)buffStatData.StatName]->TotalFlatModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
+        targetStatistic->BaseStats((int)buffStatData.StatName)->TotalFlatModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
       }
       // Same sign rules, applied to the percentage modifier total.
       for (int i = 0; i < StatPercentageModifiers.Count; i++) {
         StatData buffStatData = StatPercentageModifiers[i];
         FP modifyAmount = isRemoval ? -buffStatData.BaseValue * buff->StackAmount : buffStatData.BaseValue * buff->StackAmount;
-        targetStatistic->BaseStats[(int)buffStatData.StatName]->TotalPercentageModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
+        targetStatistic->BaseStats((int)buffStatData.StatName)->TotalPercentageModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
       }
       // Same scheme for attribute flat modifiers.
       for (int i = 0; i < AttributeFlatModifiers.Count; i++) {
         AttributeData buffAttributeData = AttributeFlatModifiers[i];
         FP modifyAmount = isRemoval ? -buffAttributeData.BaseValue * buff->StackAmount : buffAttributeData.BaseValue * buff->StackAmount;
-        targetStatistic->BaseAttributes[(int)buffAttributeData.AttributeName]->TotalFlatModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
+        targetStatistic->BaseAttributes((int)buffAttributeData.AttributeName)->TotalFlatModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
       }
       // Same scheme for attribute percentage modifiers.
       for (int i = 0; i < AttributePercentageModifiers.Count; i++) {
         AttributeData buffAttributeData = AttributePercentageModifiers[i];
         FP modifyAmount = isRemoval ? -buffAttributeData.BaseValue * buff->StackAmount : buffAttributeData.BaseValue * buff->StackAmount;
-        targetStatistic->BaseAttributes[(int)buffAttributeData.AttributeName]->TotalPercentageModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
+        targetStatistic->BaseAttributes((int)buffAttributeData.AttributeName)->TotalPercentageModifier += InfluenceType == InfluenceType.Positive ? modifyAmount : -modifyAmount;
       }
     }
 

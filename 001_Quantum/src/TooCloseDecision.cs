@@ -20,5 +20,14 @@ namespace Quantum {
       // Returns `true` if any character is too close, false otherwise.
       return tooClose;
     }
+
+    /// <summary>
+    /// Checks if the closest living character is nearer than half of FSMHelper.ATTACKABLE_DISTANCE.
+    /// </summary>
+    private unsafe bool CheckIfTooClose(Frame f, Character* character) {
+      FP distance;
+      Character* enemy = FSMHelper.GetClosestCharacter(f, character, out distance);
+      return enemy != null && distance < FSMHelper.ATTACKABLE_DISTANCE / 2;
+    }
   }
 }

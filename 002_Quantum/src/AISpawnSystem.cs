@@ -101,7 +101,7 @@ namespace Quantum
 
                 for (int j = 0; j < character->Abilities.AbilitySocketsSize; j++)
                 {
-                    AbilitySocket* socket = character->Abilities.AbilitySockets(j);
+                    AbilitySocket* socket = character->Abilities.AbilitySockets[j];
                     // Sockets 1 and 3 take ultimate spells, socket 0 an active spell and all
                     // others passive spells; only the level suffix comes from the copied player's
                     // ability in the same socket.

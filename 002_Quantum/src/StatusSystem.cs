@@ -4,7 +4,7 @@ using Photon.Deterministic;
 
 namespace Quantum
 {
-    public partial class StatusSystem : SystemBase, ISignalOnCharacterInitialised, ISignalApplyBuff, ISignalRemoveBuff, ISignalRemoveBuffs, ISignalRemoveBuffsCheckStack, ISignalRemoveAllBuffs, ISignalControlVital
+    public partial class StatusSystem : SystemBase, ISignalOnCharacterInitialised, ISignalApplyBuff, ISignalRemoveBuff, ISignalRemoveBuffCheckStack, ISignalRemoveBuffs, ISignalRemoveBuffsCheckStack, ISignalRemoveAllBuffs, ISignalControlVital
     {
         /// <summary>
         /// Order matters: the statistic reference must be copied from player data before base stats
@@ -154,6 +154,49 @@ namespace Quantum
         }
 
         /// <summary>
+        /// Creates the buff, links it at the tail of the target's applied buffs and applies its
+        /// values.
+        /// </summary>
+        private unsafe void ApplyNewBuff(Frame f, FPVector2 buffPosition, BuffSpec buffSpec, Quantum.Character* sourceCharacter, Quantum.Character* targetCharacter)
+        {
+            var buff = f.CreateBuff();
+            buff->BuffSpec = buffSpec;
+            buff->Source = sourceCharacter->EntityRef;
+            buff->Target = targetCharacter->EntityRef;
+            buff->Transform2D.Position = buffPosition;
+            buff->StackAmount = 1;
+            buff->TimeLeft = buffSpec.Duration;
+            buffSpec.AllocateBuffData(f, buff);
+
+            // Link at the tail
+            buff->PrevBuffRef = targetCharacter->Statistic.AppliedBuffs.Tail;
+            if (buff->PrevBuffRef != EntityRefBuff.None)
+                f.GetBuff(buff->PrevBuffRef)->NextBuffRef = buff->EntityRef;
+            else
+                targetCharacter->Statistic.AppliedBuffs.Head = buff->EntityRef;
+            targetCharacter->Statistic.AppliedBuffs.Tail = buff->EntityRef;
+            targetCharacter->Statistic.AppliedBuffs.Count += 1;
+
+            buffSpec.ApplyToCharacter(f, buff);
+            RefreshStatistic(&targetCharacter->Statistic);
+            f.Signals.OnBuffApplied(buff, targetCharacter);
+            f.Events.OnBuffApplied(buff->EntityRef, targetCharacter->EntityRef);
+        }
+
+        /// <summary>
+        /// Values are applied per stack, so they are undone before the stack grows and applied
+        /// again after; the timer restarts.
+        /// </summary>
+        private unsafe void StackBuff(Frame f, Buff* buff, Quantum.Character* target)
+        {
+            buff->BuffSpec.RemoveFromCharacter(f, buff);
+            buff->StackAmount++;
+            buff->TimeLeft = buff->BuffSpec.Duration;
+            buff->BuffSpec.ApplyToCharacter(f, buff);
+            RefreshStatistic(&target->Statistic);
+        }
+
+        /// <summary>
         /// Data is allocated from the incoming spec, but the timer comes from the spec already
         /// stored on the applied buff.
         /// </summary>
@@ -210,6 +253,33 @@ namespace Quantum
             }
 
             statistic->AppliedBuffs.Count -= 1;
+        }
+
+        /// <summary>
+        /// Unlinks the buff, undoes its values and destroys it; its own links stay readable until
+        /// the frame's cleanup.
+        /// </summary>
+        public unsafe void RemoveBuff(Frame f, Buff* buff, Quantum.Character* target)
+        {
+            UnLinkBuffFromStatistic(f, buff, &target->Statistic);
+            buff->BuffSpec.RemoveFromCharacter(f, buff);
+            RefreshStatistic(&target->Statistic);
+            f.Signals.OnBuffRemoved(buff, target);
+            f.Events.OnBuffRemoved(*buff, target->EntityRef);
+            f.DestroyBuff(buff->EntityRef);
+        }
+
+        public unsafe void RemoveAllBuffs(Frame f, Quantum.Character* target)
+        {
+            var buffRef = target->Statistic.AppliedBuffs.Head;
+            while (buffRef != EntityRefBuff.None)
+            {
+                var buff = f.GetBuff(buffRef);
+                buffRef = buff->NextBuffRef;
+                RemoveBuff(f, buff, target);
+            }
+            f.Signals.OnAllBuffRemoved(target);
+            f.Events.OnAllBuffRemoved(target->EntityRef);
         }
 
         /// <summary>
@@ -384,6 +454,7 @@ namespace Quantum
                 if (source != target)
                 {
                     target->Statistic.LastHitCharacter = source->EntityRef;
+                    target->LastHitTarget = source->EntityRef;
                     source->TotalDamageDealt += valueToApply;
                 }
 
@@ -525,7 +596,7 @@ namespace Quantum
 
             sb.Append($"[Percentage Modifier]").AppendLine();
 
-            List<StatData> percentageStatModifiers = ((StatModifyBuffSpec)buff->BuffSpec).StatFlatModifiers;
+            List<StatData> percentageStatModifiers = ((StatModifyBuffSpec)buff->BuffSpec).StatPercentageModifiers;
             for (int j = 0; j < percentageStatModifiers.Count; j++)
             {
                 if (percentageStatModifiers[j].BaseValue == 0)
@@ -535,7 +606,7 @@ namespace Quantum
                 sb.Append($"    [StatModifier Value] {percentageStatModifiers[j].BaseValue}").AppendLine();
             }
 
-            List<AttributeData> pertageAttributesModifiers = ((StatModifyBuffSpec)buff->BuffSpec).AttributeFlatModifiers;
+            List<AttributeData> pertageAttributesModifiers = ((StatModifyBuffSpec)buff->BuffSpec).AttributePercentageModifiers;
             for (int j = 0; j < pertageAttributesModifiers.Count; j++)
             {
                 if (pertageAttributesModifiers[j].BaseValue == 0)
