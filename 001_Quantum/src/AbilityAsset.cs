@@ -26,7 +26,7 @@ namespace Quantum
 			if (criticalChange > 100)
 				criticalChange = 100;
 
-			int randomInt = f.RNG->Next(0, 101);
+			int randomInt = f.RNG->Next(0, 100);
 			isCritical = randomInt < criticalChange;
 
 			/*

@@ -55,76 +55,57 @@ namespace Quantum {
     /// Takes the first inactive of the 32 slots, zeroed apart from its ref, and raises OnAreaOfEffectCreated.
     /// </summary>
     public AreaOfEffect* CreateAreaOfEffect() {
-      AreaOfEffect* entity = _entities->AreaOfEffect(0);
-      for (Int32 i = 0; i < 32; ++i, ++entity) {
-        if (!entity->_entity._active) {
-          var entity_ref = entity->_entity._ref;
-          Native.Zero((Byte*)entity, sizeof(AreaOfEffect));
-          entity->_entity._ref = entity_ref;
-          EntityCreate((Entity*)entity);
-          Signals.OnAreaOfEffectCreated(entity);
-          Signals.OnEntityCreated((Entity*)entity);
-          return entity;
-        }
-      }
-      throw new InvalidOperationException("No free AreaOfEffect slot");
+      var entity = (AreaOfEffect*)CreateEntity((Byte*)_entities->AreaOfEffect(0), sizeof(AreaOfEffect), 32);
+      Signals.OnAreaOfEffectCreated(entity);
+      Signals.OnEntityCreated((Entity*)entity);
+      return entity;
     }
 
     /// <summary>
     /// Takes the first inactive of the 64 slots, zeroed apart from its ref, and raises OnProjectileCreated.
     /// </summary>
     public Projectile* CreateProjectile() {
-      Projectile* entity = _entities->Projectile(0);
-      for (Int32 i = 0; i < 64; ++i, ++entity) {
-        if (!entity->_entity._active) {
-          var entity_ref = entity->_entity._ref;
-          Native.Zero((Byte*)entity, sizeof(Projectile));
-          entity->_entity._ref = entity_ref;
-          EntityCreate((Entity*)entity);
-          Signals.OnProjectileCreated(entity);
-          Signals.OnEntityCreated((Entity*)entity);
-          return entity;
-        }
-      }
-      throw new InvalidOperationException("No free Projectile slot");
+      var entity = (Projectile*)CreateEntity((Byte*)_entities->Projectile(0), sizeof(Projectile), 64);
+      Signals.OnProjectileCreated(entity);
+      Signals.OnEntityCreated((Entity*)entity);
+      return entity;
     }
 
     /// <summary>
     /// Takes the first inactive of the 5 slots, zeroed apart from its ref, and raises OnCharacterCreated.
     /// </summary>
     public Character* CreateCharacter() {
-      Character* entity = _entities->Character(0);
-      for (Int32 i = 0; i < 5; ++i, ++entity) {
-        if (!entity->_entity._active) {
-          var entity_ref = entity->_entity._ref;
-          Native.Zero((Byte*)entity, sizeof(Character));
-          entity->_entity._ref = entity_ref;
-          EntityCreate((Entity*)entity);
-          Signals.OnCharacterCreated(entity);
-          Signals.OnEntityCreated((Entity*)entity);
-          return entity;
-        }
-      }
-      throw new InvalidOperationException("No free Character slot");
+      var entity = (Character*)CreateEntity((Byte*)_entities->Character(0), sizeof(Character), 5);
+      Signals.OnCharacterCreated(entity);
+      Signals.OnEntityCreated((Entity*)entity);
+      return entity;
     }
 
     /// <summary>
     /// Takes the first inactive of the 128 slots, zeroed apart from its ref, and raises OnBuffCreated.
     /// </summary>
     public Buff* CreateBuff() {
-      Buff* entity = _entities->Buff(0);
-      for (Int32 i = 0; i < 128; ++i, ++entity) {
-        if (!entity->_entity._active) {
-          var entity_ref = entity->_entity._ref;
-          Native.Zero((Byte*)entity, sizeof(Buff));
-          entity->_entity._ref = entity_ref;
-          EntityCreate((Entity*)entity);
-          Signals.OnBuffCreated(entity);
-          Signals.OnEntityCreated((Entity*)entity);
+      var entity = (Buff*)CreateEntity((Byte*)_entities->Buff(0), sizeof(Buff), 128);
+      Signals.OnBuffCreated(entity);
+      Signals.OnEntityCreated((Entity*)entity);
+      return entity;
+    }
+
+    /// <summary>
+    /// Takes the first inactive of the count slots, zeroed apart from its ref; each slot starts with its Entity.
+    /// </summary>
+    Entity* CreateEntity(Byte* slots, Int32 size, Int32 count) {
+      for (Int32 i = 0; i < count; ++i, slots += size) {
+        var entity = (Entity*)slots;
+        if (!entity->_active) {
+          var entity_ref = entity->_ref;
+          Native.Zero(slots, size);
+          entity->_ref = entity_ref;
+          EntityCreate(entity);
           return entity;
         }
       }
-      throw new InvalidOperationException("No free Buff slot");
+      throw new InvalidOperationException("No free slot");
     }
 
     /// <summary>

@@ -6,7 +6,13 @@ using Photon.Deterministic;
 namespace Quantum {
   // Filled by the methods of Frame.FrameEvents; Frame.Reset hands each back to its pool.
 
-  public partial class EventOnFailedToUseAbility : EventBase {
+  public abstract class FrameEvent<T> : EventBase where T : FrameEvent<T>, new() {
+    public override void Release() {
+      EventPool<T>.Release((T)this);
+    }
+  }
+
+  public partial class EventOnFailedToUseAbility : FrameEvent<EventOnFailedToUseAbility> {
     public AbilityFailedReason _Reason;
     public FP                  _CooldownTimeLeft;
     public AssetRefAbilitySpec _AbilitySpec;
@@ -14,55 +20,35 @@ namespace Quantum {
     public AbilityFailedReason Reason { get { return _Reason; } }
     public FP CooldownTimeLeft { get { return _CooldownTimeLeft; } }
     public AssetRefAbilitySpec AbilitySpec { get { return _AbilitySpec; } }
-
-    public override void Release() {
-      EventPool<EventOnFailedToUseAbility>.Release(this);
-    }
   }
 
-  public partial class EventOnAbilityCastingStart : EventBase {
+  public partial class EventOnAbilityCastingStart : FrameEvent<EventOnAbilityCastingStart> {
     public EntityRefCharacter _Caster;
 
     public EntityRefCharacter Caster { get { return _Caster; } }
-
-    public override void Release() {
-      EventPool<EventOnAbilityCastingStart>.Release(this);
-    }
   }
 
-  public partial class EventOnAbilityCastCancel : EventBase {
+  public partial class EventOnAbilityCastCancel : FrameEvent<EventOnAbilityCastCancel> {
     public EntityRefCharacter _Caster;
 
     public EntityRefCharacter Caster { get { return _Caster; } }
-
-    public override void Release() {
-      EventPool<EventOnAbilityCastCancel>.Release(this);
-    }
   }
 
-  public partial class EventOnAbilityCastingDone : EventBase {
+  public partial class EventOnAbilityCastingDone : FrameEvent<EventOnAbilityCastingDone> {
     public EntityRefCharacter _Caster;
 
     public EntityRefCharacter Caster { get { return _Caster; } }
-
-    public override void Release() {
-      EventPool<EventOnAbilityCastingDone>.Release(this);
-    }
   }
 
-  public partial class EventOnAbilityExecuted : EventBase {
+  public partial class EventOnAbilityExecuted : FrameEvent<EventOnAbilityExecuted> {
     public EntityRefCharacter  _Caster;
     public AssetRefAbilitySpec _ExecutedAbilitySpec;
 
     public EntityRefCharacter Caster { get { return _Caster; } }
     public AssetRefAbilitySpec ExecutedAbilitySpec { get { return _ExecutedAbilitySpec; } }
-
-    public override void Release() {
-      EventPool<EventOnAbilityExecuted>.Release(this);
-    }
   }
 
-  public partial class EventOnProjectileHit : EventBase {
+  public partial class EventOnProjectileHit : FrameEvent<EventOnProjectileHit> {
     public FPVector2               _CollisionPosition;
     public FPVector2               _ContractNormal;
     public AssetRefAbilityFormSpec _AbilityFormSpec;
@@ -74,83 +60,52 @@ namespace Quantum {
     public AssetRefAbilityFormSpec AbilityFormSpec { get { return _AbilityFormSpec; } }
     public EntityRefCharacter Source { get { return _Source; } }
     public EntityRefCharacter Target { get { return _Target; } }
-
-    public override void Release() {
-      EventPool<EventOnProjectileHit>.Release(this);
-    }
   }
 
-  public partial class EventOnAISpawned : EventBase {
+  public partial class EventOnAISpawned : FrameEvent<EventOnAISpawned> {
     public EntityRefCharacter _AICharacter;
 
     public EntityRefCharacter AICharacter { get { return _AICharacter; } }
-
-    public override void Release() {
-      EventPool<EventOnAISpawned>.Release(this);
-    }
   }
 
-  public partial class EventOnGameOver : EventBase {
-    public override void Release() {
-      EventPool<EventOnGameOver>.Release(this);
-    }
+  public partial class EventOnGameOver : FrameEvent<EventOnGameOver> {
   }
 
-  public partial class EventOnGameStateChanged : EventBase {
+  public partial class EventOnGameStateChanged : FrameEvent<EventOnGameStateChanged> {
     public GameState _newState;
 
     public GameState newState { get { return _newState; } }
-
-    public override void Release() {
-      EventPool<EventOnGameStateChanged>.Release(this);
-    }
   }
 
-  public partial class EventOnPlayerInGame : EventBase {
+  public partial class EventOnPlayerInGame : FrameEvent<EventOnPlayerInGame> {
     public EntityRefCharacter _Character;
 
     public EntityRefCharacter Character { get { return _Character; } }
-
-    public override void Release() {
-      EventPool<EventOnPlayerInGame>.Release(this);
-    }
   }
 
-  public partial class EventOnBuffApplied : EventBase {
+  public partial class EventOnBuffApplied : FrameEvent<EventOnBuffApplied> {
     public EntityRefBuff      _Buff;
     public EntityRefCharacter _Character;
 
     public EntityRefBuff Buff { get { return _Buff; } }
     public EntityRefCharacter Character { get { return _Character; } }
-
-    public override void Release() {
-      EventPool<EventOnBuffApplied>.Release(this);
-    }
   }
 
-  public partial class EventOnBuffRemoved : EventBase {
+  public partial class EventOnBuffRemoved : FrameEvent<EventOnBuffRemoved> {
     public Buff               _Buff;
     public EntityRefCharacter _Character;
 
     public Buff Buff { get { return _Buff; } }
     public EntityRefCharacter Character { get { return _Character; } }
-
-    public override void Release() {
-      EventPool<EventOnBuffRemoved>.Release(this);
-    }
   }
 
-  public partial class EventOnAllBuffRemoved : EventBase {
+  public partial class EventOnAllBuffRemoved : FrameEvent<EventOnAllBuffRemoved> {
     public EntityRefCharacter _Character;
 
     public EntityRefCharacter Character { get { return _Character; } }
-
-    public override void Release() {
-      EventPool<EventOnAllBuffRemoved>.Release(this);
-    }
   }
 
-  public partial class EventOnEffectAppliedFromBuff : EventBase {
+  public partial class EventOnEffectAppliedFromBuff : FrameEvent<EventOnEffectAppliedFromBuff> {
     public EntityRefBuff      _Buff;
     public FP                 _Amount;
     public EntityRefCharacter _Source;
@@ -160,13 +115,9 @@ namespace Quantum {
     public FP Amount { get { return _Amount; } }
     public EntityRefCharacter Source { get { return _Source; } }
     public EntityRefCharacter Target { get { return _Target; } }
-
-    public override void Release() {
-      EventPool<EventOnEffectAppliedFromBuff>.Release(this);
-    }
   }
 
-  public partial class EventOnVitalControl : EventBase {
+  public partial class EventOnVitalControl : FrameEvent<EventOnVitalControl> {
     public EntityRefCharacter _SourceCharacter;
     public EntityRefCharacter _TargetCharacter;
     public StatName           _TargetStat;
@@ -184,31 +135,19 @@ namespace Quantum {
     public bool IsFatal { get { return _IsFatal; } }
     public FP Amount { get { return _Amount; } }
     public bool DisplayLocalOnly { get { return _DisplayLocalOnly; } }
-
-    public override void Release() {
-      EventPool<EventOnVitalControl>.Release(this);
-    }
   }
 
-  public partial class EventOnImmuned : EventBase {
+  public partial class EventOnImmuned : FrameEvent<EventOnImmuned> {
     public EntityRefCharacter _Character;
 
     public EntityRefCharacter Character { get { return _Character; } }
-
-    public override void Release() {
-      EventPool<EventOnImmuned>.Release(this);
-    }
   }
 
-  public partial class EventOnCharacterDeath : EventBase {
+  public partial class EventOnCharacterDeath : FrameEvent<EventOnCharacterDeath> {
     public EntityRefCharacter _DiedCharacter;
     public EntityRefCharacter _KilledCharacter;
 
     public EntityRefCharacter DiedCharacter { get { return _DiedCharacter; } }
     public EntityRefCharacter KilledCharacter { get { return _KilledCharacter; } }
-
-    public override void Release() {
-      EventPool<EventOnCharacterDeath>.Release(this);
-    }
   }
 }
