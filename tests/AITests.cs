@@ -10,12 +10,6 @@ namespace Quantum.Tests
     /// </summary>
     public unsafe class AITests
     {
-        static T Add<T>(T asset) where T : AssetObject
-        {
-            DB.Add(asset);
-            return asset;
-        }
-
         static Character*[] Fighters(Match m)
         {
             var fighters = new Character*[5];
@@ -43,7 +37,7 @@ namespace Quantum.Tests
         // Puts the fighter into a new state with only this action and these transitions.
         static State Enter(Match m, Character* c, string guid, Action action, params Transition[] transitions)
         {
-            var state = Add(new State { Guid = guid, actions = new[] { new ActionLink { Guid = Add(action).Guid } }, transitions = transitions });
+            var state = TestKit.Add(new State { Guid = guid, actions = new[] { new ActionLink { Guid = TestKit.Add(action).Guid } }, transitions = transitions });
             StateMachinesManager.ChangeState(new StateLink { Guid = guid }, m.Frame, c);
             return state;
         }
@@ -124,10 +118,10 @@ namespace Quantum.Tests
         {
             var m = TestKit.Start(out _);
             var ai = Duel(m, out _);
-            var done = Add(new State { Guid = "T_Done", actions = new ActionLink[0] });
-            var waitDodge = new Transition { decision = new DecisionLink { Guid = Add(new WaitDodgeTimeDecision { Guid = "T_WaitDodge" }).Guid }, falseState = new StateLink { Guid = "T_Done" } };
+            var done = TestKit.Add(new State { Guid = "T_Done", actions = new ActionLink[0] });
+            var waitDodge = new Transition { decision = new DecisionLink { Guid = TestKit.Add(new WaitDodgeTimeDecision { Guid = "T_WaitDodge" }).Guid }, falseState = new StateLink { Guid = "T_Done" } };
             ai->Transform2D.Position = new FPVector2(10, 10);
-            ai->NavMeshAgent.AgentConfig = Add(new NavMeshAgentConfig { Guid = "T_Fast", Speed = 10000, StoppingDistance = FP._0_10 });
+            ai->NavMeshAgent.AgentConfig = TestKit.Add(new NavMeshAgentConfig { Guid = "T_Fast", Speed = 10000, StoppingDistance = FP._0_10 });
             ai->NavMeshAgent._active = false;
             var dodge = Enter(m, ai, "T_Dodge", new DodgeAction { Guid = "T_DodgeAction" }, waitDodge);
 
@@ -140,7 +134,7 @@ namespace Quantum.Tests
 
             // An agent that cannot arrive gives up after three seconds.
             ai->Transform2D.Position = new FPVector2(10, 10);
-            ai->NavMeshAgent.AgentConfig = Add(new NavMeshAgentConfig { Guid = "T_Stuck" });
+            ai->NavMeshAgent.AgentConfig = TestKit.Add(new NavMeshAgentConfig { Guid = "T_Stuck" });
             StateMachinesManager.ChangeState(new StateLink { Guid = "T_Dodge" }, m.Frame, ai);
             TestKit.Run(m, 170);
             Assert.Same(dodge, ai->FSM.CurrentState);
@@ -154,7 +148,7 @@ namespace Quantum.Tests
             var m = TestKit.Start(out _);
             var ai = Duel(m, out var human);
             var f = m.Frame;
-            var hit = Add(new VitalControlAbilityEffect { Guid = "T_Hit", TargetVital = StatName.Hp, ControlType = VitalControlType.Damage, StaticAmount = 1, ValueCalculation = new List<StatBasedCalculation>() });
+            var hit = TestKit.Add(new VitalControlAbilityEffect { Guid = "T_Hit", TargetVital = StatName.Hp, ControlType = VitalControlType.Damage, StaticAmount = 1, ValueCalculation = new List<StatBasedCalculation>() });
             var revenge = new RevengeDecision();
             ai->Transform2D.Position = new FPVector2(0, 10);
             human->Transform2D.Position = new FPVector2(0, 4);
@@ -172,8 +166,8 @@ namespace Quantum.Tests
                     other = c;
             other->IsDead = false;
             other->Transform2D.Position = new FPVector2(0, 8);
-            var form = Add(new DirectFormSpec { Guid = "T_Strike", AbilityEffects = new List<AbilityEffectSpecLink> { new AbilityEffectSpecLink { Guid = "T_Hit" } } });
-            var strike = Add(new AbilitySpec { Guid = "T_StrikeAbility", Range = 10, Target = AbilityTarget.Opponent, AbilityFormSpec = new AbilityFormSpecLink { Guid = form.Guid }, ResourceConsumeCalculation = new List<StatBasedCalculation>() });
+            var form = TestKit.Add(new DirectFormSpec { Guid = "T_Strike", AbilityEffects = new List<AbilityEffectSpecLink> { new AbilityEffectSpecLink { Guid = "T_Hit" } } });
+            var strike = TestKit.Add(new AbilitySpec { Guid = "T_StrikeAbility", Range = 10, Target = AbilityTarget.Opponent, AbilityFormSpec = new AbilityFormSpecLink { Guid = form.Guid }, ResourceConsumeCalculation = new List<StatBasedCalculation>() });
             for (int i = 0; i < 4; i++)
                 ai->Abilities.AbilitySockets[i]->AbilitySpec = strike;
             var humanHp = StatusSystem.GetStat(human, StatName.Hp)->CurrentValue;

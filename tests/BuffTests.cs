@@ -19,23 +19,16 @@ namespace Quantum.Tests
     {
         static Match Setup(out List<string> events, out Character* a, out Character* b)
         {
-            var m = TestKit.Start(out events, players: 2, ai: false, until: GameState.Connecting);
-            m.Tick();
+            var m = TestKit.Humans(2, out events);
             a = TestKit.Human(m, 0);
             b = TestKit.Human(m, 1);
             return m;
         }
 
-        static T Add<T>(T asset) where T : AssetObject
-        {
-            DB.Add(asset);
-            return asset;
-        }
-
         static StatModifyBuffSpec Mod(string guid, int flat, int percent = 0, StackType stack = Independent, short max = 1,
             InfluenceType type = InfluenceType.Positive, short weight = 0, string typeId = null)
         {
-            return Add(new StatModifyBuffSpec
+            return TestKit.Add(new StatModifyBuffSpec
             {
                 Guid = guid, BuffTypeID = typeId ?? guid, InfluenceType = type, Duration = 1, StackType = stack, MaxStack = max, BuffWeight = weight,
                 StatFlatModifiers = new List<StatData> { new StatData { StatName = AttackPower, BaseValue = flat } },
@@ -48,7 +41,7 @@ namespace Quantum.Tests
         // Damages Mana 4 times in 1 s by staticAmount plus percent of the source's stat.
         static StatBasedVitalControlEffectOverTimeBuffSpec Burn(string guid, StackType stack, int staticAmount, StatName stat, int percent)
         {
-            return Add(new StatBasedVitalControlEffectOverTimeBuffSpec
+            return TestKit.Add(new StatBasedVitalControlEffectOverTimeBuffSpec
             {
                 Guid = guid, BuffTypeID = guid, StackType = stack, MaxStack = 2, Duration = 1, Tick = 4, StaticAmount = staticAmount,
                 TargetVital = Mana, ControlType = VitalControlType.Damage,
@@ -166,7 +159,7 @@ namespace Quantum.Tests
             Assert.Equal(3, Count(b));
 
             // Another spec class under the same type cannot be compared: the old buff stays.
-            var stun = Add(new StunCrowdControlBuffSpec { Guid = "T_Stun", BuffTypeID = "Might", StackType = GeneralSuperior, Duration = 1 });
+            var stun = TestKit.Add(new StunCrowdControlBuffSpec { Guid = "T_Stun", BuffTypeID = "Might", StackType = GeneralSuperior, Duration = 1 });
             Assert.Contains(Logged(() => Apply(m, stun, a, b)), l => l.Contains("Cannot compare"));
             Assert.Equal(3, Count(b));
             Assert.Equal(0, b->Statistic.StunDebuffs);
@@ -206,7 +199,7 @@ namespace Quantum.Tests
             Apply(m, bless, a, b);
             Assert.Equal(ap + 2, AP(b));
 
-            Apply(m, Add(new ImmunityBuffSpec { Guid = "T_Shield", BuffTypeID = "Shield", Duration = 1, clearDebuffs = true }), b, b);
+            Apply(m, TestKit.Add(new ImmunityBuffSpec { Guid = "T_Shield", BuffTypeID = "Shield", Duration = 1, clearDebuffs = true }), b, b);
             Assert.True(b->Statistic.IsImmuned);
             Assert.Equal(2, Count(b));
             Assert.Equal(ap + 7, AP(b));
@@ -221,7 +214,7 @@ namespace Quantum.Tests
             Assert.False(b->Statistic.IsImmuned);
             Apply(m, curse, a, b);
             Assert.Equal(ap + 9, AP(b));
-            Apply(m, Add(new ImmunityBuffSpec { Guid = "T_Ward", BuffTypeID = "Ward", Duration = 1 }), b, b);
+            Apply(m, TestKit.Add(new ImmunityBuffSpec { Guid = "T_Ward", BuffTypeID = "Ward", Duration = 1 }), b, b);
             Assert.True(b->Statistic.IsImmuned);
             Assert.Equal(ap + 9, AP(b)); // without clearDebuffs the debuff stays
         }
@@ -230,8 +223,8 @@ namespace Quantum.Tests
         public void StunAndKnockBackTakeControlAndGiveItBack()
         {
             var m = Setup(out _, out var a, out var b);
-            var stun = Add(new StunCrowdControlBuffSpec { Guid = "T_Stun", BuffTypeID = "Stun", Duration = 1 });
-            var push = Add(new KnockBackCrowdControlBuffSpec { Guid = "T_Push", BuffTypeID = "Push", Duration = FP._0_50, knockBackForce = 10 });
+            var stun = TestKit.Add(new StunCrowdControlBuffSpec { Guid = "T_Stun", BuffTypeID = "Stun", Duration = 1 });
+            var push = TestKit.Add(new KnockBackCrowdControlBuffSpec { Guid = "T_Push", BuffTypeID = "Push", Duration = FP._0_50, knockBackForce = 10 });
             Apply(m, stun, a, b);
             Apply(m, stun, a, b);
             Assert.Equal(2, b->Statistic.StunDebuffs);
@@ -254,7 +247,7 @@ namespace Quantum.Tests
         {
             var m = Setup(out _, out var a, out var b);
             var burn = Burn("T_Burn", Stackable, 2, AttackPower, 10);
-            var drain = Add(new AttributeBasedVitalControlEffectOverTimeBuffSpec
+            var drain = TestKit.Add(new AttributeBasedVitalControlEffectOverTimeBuffSpec
             {
                 Guid = "T_Drain", BuffTypeID = "Drain", Duration = 1, Tick = 2, ExecuteImmediate = true, StaticAmount = 1,
                 TargetVital = Mana, ControlType = VitalControlType.Damage,
@@ -286,7 +279,7 @@ namespace Quantum.Tests
             rage.Duration = 5;
             var links = new List<BuffSpecLink> { new BuffSpecLink { Guid = "T_Rage" } };
             var ap = AP(b);
-            Apply(m, Add(new BuffApplicationEffectOverTimerBuffSpec { Guid = "T_Totem", BuffTypeID = "Totem", Duration = 1, Tick = 3, buffToApply = links }), a, b);
+            Apply(m, TestKit.Add(new BuffApplicationEffectOverTimerBuffSpec { Guid = "T_Totem", BuffTypeID = "Totem", Duration = 1, Tick = 3, buffToApply = links }), a, b);
             TestKit.Run(m, 90);
             var buff = Head(m, b);
             Assert.Equal(1, Count(b)); // the totem has gone, its rage stays
@@ -304,8 +297,8 @@ namespace Quantum.Tests
             var ap = AP(b);
             Apply(m, mod, a, b);
             Apply(m, mod, a, b);
-            Apply(m, Add(new StunCrowdControlBuffSpec { Guid = "T_Stun", BuffTypeID = "Stun", Duration = 1 }), a, b);
-            Apply(m, Add(new ImmunityBuffSpec { Guid = "T_Shield", BuffTypeID = "Shield", Duration = 1 }), b, b);
+            Apply(m, TestKit.Add(new StunCrowdControlBuffSpec { Guid = "T_Stun", BuffTypeID = "Stun", Duration = 1 }), a, b);
+            Apply(m, TestKit.Add(new ImmunityBuffSpec { Guid = "T_Shield", BuffTypeID = "Shield", Duration = 1 }), b, b);
             var refs = new List<EntityRefBuff>();
             for (var r = b->Statistic.AppliedBuffs.Head; r != EntityRefBuff.None; r = m.Frame.GetBuff(r)->NextBuffRef)
                 refs.Add(r);
@@ -326,7 +319,7 @@ namespace Quantum.Tests
         public void VitalControlEffectDamagesFromTheSourcesStatisticAndCritsByItsMultiplier()
         {
             var m = Setup(out var events, out var a, out var b);
-            var hit = Add(new VitalControlAbilityEffect
+            var hit = TestKit.Add(new VitalControlAbilityEffect
             {
                 Guid = "T_Hit", TargetVital = Hp, ControlType = VitalControlType.Damage, StaticAmount = 10,
                 ValueCalculation = new List<StatBasedCalculation> { new StatBasedCalculation { StatToUseCalculation = AttackPower, method = Multiplicative, modulus = 100 } }

@@ -14,8 +14,7 @@ namespace Quantum.Tests
     {
         static Match Humans(out List<string> events)
         {
-            var m = TestKit.Start(out events, 2, ai: false, until: GameState.Connecting);
-            m.Tick();
+            var m = TestKit.Humans(2, out events);
             m.Input = (tick, player) => new Input();
             return m;
         }

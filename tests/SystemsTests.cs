@@ -14,16 +14,6 @@ namespace Quantum.Tests
     public unsafe class SystemsTests
     {
         /// <summary>
-        /// Human players only, in the Connecting state, with their characters in the game.
-        /// </summary>
-        static Match Humans(int players, out List<string> events)
-        {
-            var m = TestKit.Start(out events, players, ai: false, until: GameState.Connecting);
-            m.Tick();
-            return m;
-        }
-
-        /// <summary>
         /// Player 0 lets go of every button for a tick, then gives this input for one tick.
         /// </summary>
         static void Once(Match m, Input input)
@@ -74,7 +64,7 @@ namespace Quantum.Tests
         [Fact]
         public void HumanMovesAndTurnsByInput()
         {
-            var m = Humans(1, out _);
+            var m = TestKit.Humans(1, out _);
             var c = TestKit.Human(m);
             var start = c->Transform2D.Position;
             m.Input = (tick, player) => new Input { Movement = new FPVector2(3, 4), FacingAngle = 1 };
@@ -100,7 +90,7 @@ namespace Quantum.Tests
             m.Input = (tick, player) => new Input { Movement = FPVector2.Up, FacingAngle = 1 };
             Assert.Equal(FP._0, Step(m, c));
 
-            m = Humans(1, out _);
+            m = TestKit.Humans(1, out _);
             c = TestKit.Human(m);
             m.Input = (tick, player) => new Input { Movement = FPVector2.Up, FacingAngle = 1 };
             var full = Step(m, c);
@@ -127,7 +117,7 @@ namespace Quantum.Tests
         [Fact]
         public void CastsProjectileAreaAndDirectAbilityByInput()
         {
-            var m = Humans(1, out var events);
+            var m = TestKit.Humans(1, out var events);
             var c = TestKit.Human(m);
             var at = c->Transform2D.Position;
             var mana = c->Statistic.BaseStats((int)StatName.Mana);
@@ -176,7 +166,7 @@ namespace Quantum.Tests
         [Fact]
         public void EachRefusalReasonIsReportedAndSpendsNothing()
         {
-            var m = Humans(2, out var events);
+            var m = TestKit.Humans(2, out var events);
             var c = TestKit.Human(m);
             var other = TestKit.Human(m, 1);
             var spot = c->Transform2D.Position + new FPVector2(0, 5);
@@ -224,7 +214,7 @@ namespace Quantum.Tests
         [Fact]
         public void StunCancelsTheCastButKeepsItsCost()
         {
-            var m = Humans(1, out var events);
+            var m = TestKit.Humans(1, out var events);
             var c = TestKit.Human(m);
             Once(m, new Input { Ability2 = true, AbilityTargetPosition = c->Transform2D.Position });
             c->Statistic.StunDebuffs = 1;
@@ -242,7 +232,7 @@ namespace Quantum.Tests
         [Fact]
         public void AreaTicksOnOpponentsInItsRadiusThenExpires()
         {
-            var m = Humans(3, out var events);
+            var m = TestKit.Humans(3, out var events);
             DB.Add(new VitalControlAbilityEffect { Guid = "T_Hit", TargetVital = StatName.Hp, ControlType = VitalControlType.Damage, StaticAmount = 1, ValueCalculation = new List<StatBasedCalculation>() });
             DB.Add(new AreaOfEffectFormSpec { Guid = "T_Area", Radius = 3, LifeTime = 1, Delay = FP._0_25, ExecuteImmediate = false, Tick = 4,
                 AbilityEffects = new List<AbilityEffectSpecLink> { new AbilityEffectSpecLink { Guid = "T_Hit" } } });

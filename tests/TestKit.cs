@@ -27,6 +27,25 @@ namespace Quantum.Tests
             return match;
         }
 
+        /// <summary>
+        /// Human players only, in the Connecting state, with their characters in the game.
+        /// </summary>
+        public static Match Humans(int players, out List<string> events)
+        {
+            var match = Start(out events, players, ai: false, until: GameState.Connecting);
+            match.Tick();
+            return match;
+        }
+
+        /// <summary>
+        /// Adds an asset of the test's own to the DB the match loaded.
+        /// </summary>
+        public static T Add<T>(T asset) where T : AssetObject
+        {
+            DB.Add(asset);
+            return asset;
+        }
+
         public static void Run(Match match, int ticks)
         {
             for (int i = 0; i < ticks; i++)
