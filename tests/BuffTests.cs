@@ -272,6 +272,25 @@ namespace Quantum.Tests
         }
 
         [Fact]
+        public void StackingAnOverTimeBuffBelowMaxStackRestartsItsTicks()
+        {
+            var m = Setup(out _, out var a, out var b);
+            var burn = Burn("T_Restack", Stackable, 2, AttackPower, 10);
+            Apply(m, burn, a, b);
+            TestKit.Run(m, 40); // two of its four ticks
+            var start = b->TotalDamageReveiced;
+            Apply(m, burn, a, b);
+            var burnTick = PerTick(m, b);
+
+            TestKit.Run(m, 55);
+            Assert.Equal(1, Count(b));
+            Assert.Equal(start + burnTick * 2 * 3, b->TotalDamageReveiced);
+            TestKit.Run(m, 10);
+            Assert.Equal(start + burnTick * 2 * 4, b->TotalDamageReveiced);
+            Assert.Equal(0, Count(b));
+        }
+
+        [Fact]
         public void BuffApplicationOverTimeAppliesItsBuffsFromItsSourceEachTick()
         {
             var m = Setup(out _, out var a, out var b);

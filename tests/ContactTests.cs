@@ -61,6 +61,27 @@ namespace Quantum.Tests
         }
 
         [Fact]
+        public void ProjectilePassesADeadHumanAndHitsTheLivingBehindIt()
+        {
+            var m = TestKit.Humans(3, out var events);
+            var caster = TestKit.Human(m, 0);
+            var dead = TestKit.Human(m, 1);
+            var target = TestKit.Human(m, 2);
+            caster->Transform2D.Position = new FPVector2(-10, 10);
+            dead->Transform2D.Position = new FPVector2(-10, 15);
+            target->Transform2D.Position = new FPVector2(-10, 19);
+            var hp = target->Statistic.BaseStats((int)StatName.Hp)->CurrentValue;
+            m.Frame.Signals.ControlVital(caster, dead, StatName.Hp, VitalControlType.Damage, 1000, false, false);
+            Assert.True(dead->IsDead);
+
+            m.Frame.Signals.UseAbility(0, caster, target, target->Transform2D.Position);
+            TestKit.Run(m, 60);
+            Assert.DoesNotContain(events, e => e.Contains("OnProjectileHit") && e.Contains("Target=Character#1"));
+            Assert.Single(events, e => e.Contains("OnProjectileHit") && e.Contains("Target=Character#2"));
+            Assert.True(target->Statistic.BaseStats((int)StatName.Hp)->CurrentValue < hp);
+        }
+
+        [Fact]
         public void HealthRegeneratesAQuarterOfHpRegenEveryTwoAndAHalfSeconds()
         {
             var m = Humans(out var events);

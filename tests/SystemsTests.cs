@@ -164,6 +164,21 @@ namespace Quantum.Tests
         }
 
         [Fact]
+        public void ACastProjectileFliesWhereItWasAimedNotWhereTheInputFaces()
+        {
+            var m = TestKit.Humans(2, out var events);
+            var target = TestKit.Human(m);
+            var caster = TestKit.Human(m, 1);
+            target->Transform2D.Position = new FPVector2(-10, 16);
+            caster->Transform2D.Position = new FPVector2(-10, 10);
+            // Player 1 plays CA_Ranger: 3 is Fireball, cast for half a second, aimed north while
+            // its input faces south-west all along.
+            m.Input = (tick, player) => player == 1 ? new Input { Ability4 = true, FacingAngle = FP._2, AbilityTargetPosition = target->Transform2D.Position } : new Input();
+            TestKit.Run(m, 90);
+            Assert.Contains(events, e => e.Contains("OnProjectileHit") && e.Contains("AbilityFormSpec=F_Fireball") && e.Contains("Target=Character#0"));
+        }
+
+        [Fact]
         public void EachRefusalReasonIsReportedAndSpendsNothing()
         {
             var m = TestKit.Humans(2, out var events);

@@ -34,7 +34,9 @@ namespace Quantum
                 }
 
                 character->Transform2D.Position += input->Movement.Normalized * speed * f.DeltaTime;
-                character->Transform2D.Rotation = input->FacingAngle;
+                // The facing a cast set holds until the cast has executed.
+                if (character->Abilities.CastingAbilityIndex < 0)
+                    character->Transform2D.Rotation = input->FacingAngle;
             }
         }
     }

@@ -3,9 +3,10 @@ using Photon.Deterministic;
 namespace Quantum
 {
     /// <summary>
-    /// Creates a human player's character at the player's spawner when its data arrives.
+    /// Creates a human player's character at the player's spawner when its data arrives, and
+    /// takes its body out of physics when it dies.
     /// </summary>
-    public class CharacterSystem : SystemBase, ISignalOnPlayerDataSet
+    public class CharacterSystem : SystemBase, ISignalOnPlayerDataSet, ISignalOnCharacterDeath
     {
         public unsafe void OnPlayerDataSet(Frame f, PlayerRef player)
         {
@@ -46,6 +47,15 @@ namespace Quantum
             // StatusSystem fills the statistic from the player's data.
             f.Signals.OnCharacterInitialised(character);
             f.Events.OnPlayerInGame(character->EntityRef);
+        }
+
+        /// <summary>
+        /// A computer fighter's DeadAction does the same for its own body.
+        /// </summary>
+        public unsafe void OnCharacterDeath(Frame f, Character* diedCharacter)
+        {
+            if (!diedCharacter->IsAI)
+                diedCharacter->DynamicBody.Enabled = false;
         }
 
         public override void Update(Frame f)

@@ -185,13 +185,14 @@ namespace Quantum
 
         /// <summary>
         /// Values are applied per stack, so they are undone before the stack grows and applied
-        /// again after; the timer restarts.
+        /// again after; the timer restarts, and the objective (ticks, elapsed time) with it.
         /// </summary>
         private unsafe void StackBuff(Frame f, Buff* buff, Quantum.Character* target)
         {
             buff->BuffSpec.RemoveFromCharacter(f, buff);
             buff->StackAmount++;
             buff->TimeLeft = buff->BuffSpec.Duration;
+            buff->BuffSpec.AllocateBuffData(f, buff);
             buff->BuffSpec.ApplyToCharacter(f, buff);
             RefreshStatistic(&target->Statistic);
         }
