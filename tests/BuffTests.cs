@@ -139,6 +139,24 @@ namespace Quantum.Tests
         }
 
         [Fact]
+        public void RemovingOneStackUndoesThatStacksModifiers()
+        {
+            var m = Setup(out _, out var a, out var b);
+            var spec = Mod("T_Unstack", 3, stack: Stackable, max: 3);
+            var ap = AP(b);
+            Apply(m, spec, a, b);
+            Apply(m, spec, a, b);
+            Assert.Equal(ap + 6, AP(b));
+
+            m.Frame.Signals.RemoveBuffCheckStack(Head(m, b), b);
+            Assert.Equal(1, Head(m, b)->StackAmount);
+            Assert.Equal(ap + 3, AP(b));
+            m.Frame.Signals.RemoveBuffCheckStack(Head(m, b), b);
+            Assert.True(Empty(b));
+            Assert.Equal(ap, AP(b));
+        }
+
+        [Fact]
         public void SuperiorBuffReplacesTheInferiorOfItsType()
         {
             var m = Setup(out _, out var a, out var b);

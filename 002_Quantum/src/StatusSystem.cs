@@ -284,15 +284,20 @@ namespace Quantum
         }
 
         /// <summary>
-        /// A stackable buff with two or more stacks loses one stack; everything else, including a
-        /// single stack, is removed outright.
+        /// A stackable buff with two or more stacks loses one stack, its values undone and applied
+        /// again as in StackBuff; everything else, including a single stack, is removed outright.
         /// </summary>
         public unsafe void RemoveBuffCheckStack(Frame f, Buff* buff, Quantum.Character* target)
         {
             if (buff->BuffSpec.StackType != StackType.Stackable || buff->StackAmount < 2)
                 RemoveBuff(f, buff, target);
             else
+            {
+                buff->BuffSpec.RemoveFromCharacter(f, buff);
                 buff->StackAmount--;
+                buff->BuffSpec.ApplyToCharacter(f, buff);
+                RefreshStatistic(&target->Statistic);
+            }
         }
 
         /// <summary>
