@@ -185,5 +185,22 @@ namespace Quantum.Tests
             human->IsDead = true;
             Assert.False(revenge.Decide(f, ai));
         }
+
+        [Fact]
+        public void ALoneFighterKeepsItsAimAndFiresNothing()
+        {
+            var m = TestKit.Start(out var events);
+            var ai = Duel(m, out var human);
+            human->IsDead = true;
+            var rotation = ai->Transform2D.Rotation;
+            var cast = events.Count;
+            ai->NavMeshAgent._active = false;
+            // Attack: look and attack with no one left, then the chase: follow and look.
+            StateMachinesManager.ChangeState(new StateLink { Guid = "S_Attack" }, m.Frame, ai);
+            TestKit.Run(m, 30);
+            Assert.Equal("S_Chase", ai->FSM.CurrentState.Guid);
+            Assert.Equal(rotation, ai->Transform2D.Rotation);
+            Assert.DoesNotContain(events.GetRange(cast, events.Count - cast), e => e.Contains("OnAbility"));
+        }
     }
 }

@@ -60,6 +60,42 @@ namespace Quantum.Tests
             Assert.False(projectiles.Next());
         }
 
+        // Player 0's first ability becomes a still projectile with this target and reflection count.
+        static void Shot(Character* caster, AbilityTarget target, short maxReflection)
+        {
+            DB.Add(new VitalControlAbilityEffect { Guid = "T_Hit", TargetVital = StatName.Hp, ControlType = VitalControlType.Damage, StaticAmount = 5, ValueCalculation = new List<StatBasedCalculation>() });
+            DB.Add(new ProjectileFormSpec { Guid = "T_Shot", LifeTime = 1, Shape = new DynamicShapeConfig { CircleRadius = FP._0_50 }, PenetratableCount = 1, MaxReflection = maxReflection,
+                AbilityEffects = new List<AbilityEffectSpecLink> { new AbilityEffectSpecLink { Guid = "T_Hit" } } });
+            DB.Add(new AbilitySpec { Guid = "T_ShotSpec", Range = 20, Target = target, AbilityFormSpec = new AbilityFormSpecLink { Guid = "T_Shot" }, ResourceConsumeCalculation = new List<StatBasedCalculation>() });
+            caster->Abilities.AbilitySockets[0]->AbilitySpec = DB.FindAsset<AbilitySpec>("T_ShotSpec");
+        }
+
+        [Fact]
+        public void TrapHitsItsCaster()
+        {
+            var m = Humans(out var events);
+            var caster = TestKit.Human(m, 0);
+            Shot(caster, AbilityTarget.Trap, 0);
+            m.Frame.Signals.UseAbility(0, caster, null, caster->Transform2D.Position);
+            TestKit.Run(m, 5);
+            Assert.Single(events, e => e.Contains("OnProjectileHit") && e.Contains("Target=Character#0"));
+        }
+
+        [Fact]
+        public void AReflectorWithNoReflectionLeftIsHit()
+        {
+            var m = Humans(out var events);
+            var caster = TestKit.Human(m, 0);
+            var target = TestKit.Human(m, 1);
+            target->Transform2D.Position = caster->Transform2D.Position + new FPVector2(0, FP._0_50);
+            target->Statistic.IsReflectable = true;
+            Shot(caster, AbilityTarget.Opponent, 1);
+            m.Frame.Signals.UseAbility(0, caster, target, target->Transform2D.Position);
+            TestKit.Run(m, 5);
+            Assert.Single(events, e => e.Contains("OnProjectileHit") && e.Contains("Target=Character#1"));
+            Assert.Equal(0, target->Statistic.ReflectableCount);
+        }
+
         [Fact]
         public void ProjectilePassesADeadHumanAndHitsTheLivingBehindIt()
         {

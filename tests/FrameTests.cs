@@ -68,6 +68,19 @@ namespace Quantum.Tests
         }
 
         [Fact]
+        public void DumpShowsTextAndArrayElementsAndStopsAtABackReference()
+        {
+            Fresh();
+            var dump = FrameDiffer.Dump("AI", DB.FindAsset<SimpleAISpec>("BaseAISpec"));
+            Assert.Contains("\n  Guid: BaseAISpec", dump);
+            Assert.Contains("      [0]\n        Name: Ada", dump.Replace("\r", ""));
+
+            var loop = new object[1];
+            loop[0] = loop;
+            Assert.Equal("Loop\n  [0]: (cycle)\n", FrameDiffer.Dump("Loop", loop).Replace("\r", ""));
+        }
+
+        [Fact]
         public void PlayerInputRoundTripsAndOutOfRangePlayerThrows()
         {
             var f = Fresh().Frame;

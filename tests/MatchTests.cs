@@ -27,5 +27,17 @@ namespace Quantum.Tests
             Assert.True(alive <= 1 || m.Frame.Global->GameOverTimeLeft == 0);
             Assert.True(events.Any(e => e.StartsWith("OnCharacterDeath")) || m.Frame.Global->GameOverTimeLeft == 0);
         }
+
+        [Fact]
+        public void TheCountdownWaitsForEveryHumanInTheScene()
+        {
+            var m = new Match(2, 1, true) { OnEvent = (tick, e) => { } };
+            m.Input = (tick, player) => new Input { IsInGameScene = player == 0 };
+            TestKit.Run(m, 300);
+            Assert.Equal(GameState.Ready, m.State);
+            m.Input = (tick, player) => new Input { IsInGameScene = true };
+            m.Tick();
+            Assert.Equal(GameState.StartDone, m.State);
+        }
     }
 }

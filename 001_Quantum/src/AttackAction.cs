@@ -92,13 +92,14 @@ namespace Quantum {
         abilityTarget = f.GetCharacter(character->LastHitTarget);
       } else {
         FP distance;
-        // The result is dereferenced below without a null check, so this path assumes at least one
-        // other character exists.
+        // Null when no other character lives; nothing is fired then.
         abilityTarget = FSMHelper.GetClosestCharacter(f, character, out distance);
       }
 
       // Unlike the AoE and direct paths, no range check is made here, so projectiles are fired at
-      // any distance and this method always reports success.
+      // any distance and this method reports success whenever there is a target.
+      if (abilityTarget == null)
+        return false;
       f.Signals.UseAbility(abilityIndex, character, abilityTarget, abilityTarget->Transform2D.Position);
 
       return true;
@@ -133,7 +134,7 @@ namespace Quantum {
       
       // A negative return leaves CastDelay unchanged in the caller; the cooldown is not consumed
       // because no signal is raised.
-      if (ability->AbilitySpec.Range < FSMHelper.Distance(character, abilityTarget))
+      if (abilityTarget == null || ability->AbilitySpec.Range < FSMHelper.Distance(character, abilityTarget))
         return false;
 
       // The target's current position is passed as the aim point, so the AoE lands where the
@@ -171,7 +172,7 @@ namespace Quantum {
       }
 
       // Range is compared inclusively: a target at exactly Range distance is still hit.
-      if (ability->AbilitySpec.Range < FSMHelper.Distance(character, abilityTarget))
+      if (abilityTarget == null || ability->AbilitySpec.Range < FSMHelper.Distance(character, abilityTarget))
         return false;
 
       // The signal carries both the target pointer and its position, so handlers can use either.

@@ -32,8 +32,10 @@ namespace Quantum {
     private unsafe void Chase(Frame f, Character* character) {
       if (character->NavMeshTimeCounter >= character->NavMeshUpdateRatio || !character->NavMeshAgent._active) {
         FP distance;
-        // Like LookAction, this assumes another living character exists.
-        character->NavMeshAgent.SetTarget(FSMHelper.GetClosestCharacter(f, character, out distance)->Transform2D.Position);
+        // Like LookAction, with no other living character the agent keeps its target.
+        Character* closest = FSMHelper.GetClosestCharacter(f, character, out distance);
+        if (closest != null)
+          character->NavMeshAgent.SetTarget(closest->Transform2D.Position);
         character->NavMeshTimeCounter = 0;
       }
     }

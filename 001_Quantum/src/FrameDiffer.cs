@@ -16,11 +16,11 @@ namespace Quantum
 		{
 			// Preallocates 1 MB so large frame dumps don't keep regrowing the buffer.
 			StringBuilder sb = new StringBuilder(1024 * 1024);
-			Calculate(sb, name, value, 0);
+			Calculate(sb, name, value, 0, new HashSet<object>(ReferenceEqualityComparer.Instance));
 			return sb.ToString();
 		}
 
-		static void Calculate(StringBuilder sb, string name, object value, int depth)
+		static void Calculate(StringBuilder sb, string name, object value, int depth, HashSet<object> path)
 		{
 			if (value == null)
 			{
@@ -36,14 +36,27 @@ namespace Quantum
 			{
 				sb.AppendLine(new string(' ', depth * 2) + name + ": " + value.ToString());
 			}
+			// an object already being dumped further up: a back-reference
+			else if (!path.Add(value))
+			{
+				sb.AppendLine(new string(' ', depth * 2) + name + ": (cycle)");
+			}
 			else
 			{
 				sb.AppendLine(new string(' ', depth * 2) + name);
+				// an array has no fields of its own: its elements are dumped
+				if (value is Array array)
+				{
+					int i = 0;
+					foreach (var element in array)
+						Calculate(sb, "[" + i++ + "]", element, depth + 1, path);
+				}
 				foreach (var fi in rt.Fields)
 				{
 					var childValue = fi.GetValue(value);
-					Calculate(sb, fi.Name, childValue, depth + 1);
+					Calculate(sb, fi.Name, childValue, depth + 1, path);
 				}
+				path.Remove(value);
 			}
 		}
 
@@ -64,6 +77,9 @@ namespace Quantum
 				{ return null; }
 
 				if (t.IsEnum)
+				{ return null; }
+
+				if (t == typeof(string))
 				{ return null; }
 
 				if (primitiveTypes.Contains(t))

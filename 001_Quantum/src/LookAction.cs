@@ -23,9 +23,11 @@ namespace Quantum {
     public override unsafe void Act(Frame f, Character* character) {
       // Find the closest character and calculate the direction towards it
       FP distance;
-      // Angle is measured from FPVector2.Up toward the closest character; the result is
-      // dereferenced directly, so this fails if no other character exists.
-      character->Transform2D.Rotation = FPVector2.RadiansSigned(FPVector2.Up, FSMHelper.GetClosestCharacter(f, character, out distance)->Transform2D.Position - character->Transform2D.Position);
+      // Angle is measured from FPVector2.Up toward the closest character; with no other living
+      // character the direction is kept.
+      Character* closest = FSMHelper.GetClosestCharacter(f, character, out distance);
+      if (closest != null)
+        character->Transform2D.Rotation = FPVector2.RadiansSigned(FPVector2.Up, closest->Transform2D.Position - character->Transform2D.Position);
     }
   }
 }

@@ -64,12 +64,12 @@ namespace Quantum
                         var character = iterator.Current;
                         if (!character->IsAI)
                         {
-                            // Stops at the first human not yet in the game scene; critetia is set
-                            // only while humans before it were in, so it can be true while a later
-                            // human is still loading.
+                            // Stops at the first human not yet in the game scene; critetia holds
+                            // only when every human is in.
                             var input = f.GetPlayerInput((int)character->Player);
                             if (input == null || !input->IsInGameScene)
                             {
+                                critetia = false;
                                 break;
                             }
                             else

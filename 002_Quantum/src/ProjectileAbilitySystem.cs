@@ -12,8 +12,9 @@ namespace Quantum
         public unsafe void OnTriggerDynamicCharacterProjectile(Frame f, Character* character, Projectile* projectile, 
             DynamicCollisionInfo info)
         {
-            // prohibit hit by myself
-            if (projectile->Source.Equals(character->EntityRef))
+            // prohibit hit by myself, unless the target rules name the caster (self or trap)
+            var target = projectile->AbilitySpec.Target;
+            if (projectile->Source.Equals(character->EntityRef) && target != AbilityTarget.Self && target != AbilityTarget.SelfOrEnemy && target != AbilityTarget.Trap)
                 return;
 
             // discard if not target
@@ -21,7 +22,7 @@ namespace Quantum
                 return;
 
             // reflect and destroy projectile if reflectable
-            if (projectile->ReflectedCount > 0 && character->Statistic.IsReflectable && character->Statistic.ReflectableCount >= 0)
+            if (projectile->ReflectedCount > 0 && character->Statistic.IsReflectable && character->Statistic.ReflectableCount > 0)
             {
                 projectile->ReflectedCount--;
                 character->Statistic.ReflectableCount--;
