@@ -46,7 +46,7 @@ namespace Quantum
                 // AI player indices start at 10 plus the human count so they stay apart from human
                 // indices, e.g. two players give AI indices 12, 13 and 14.
                 var playerIndex = 10 + i + f.PlayerCount;
-                character->Player = (PlayerRef)playerIndex;
+                character->Player = playerIndex;
                 // Each AI gets its own team, so AI fighters are enemies of everyone, including
                 // each other.
                 character->Team = playerIndex;
@@ -78,7 +78,7 @@ namespace Quantum
                 //Level setting
                 var random = f.RNG->Next(0, f.PlayerCount);
 
-                var runtimePlayer = f.GetPlayerData((PlayerRef)random);
+                var runtimePlayer = f.GetPlayerData(random);
                 // The upper bound is exclusive, so the level is the player's level minus one,
                 // equal, or plus one, then clamped to 1..14.
                 character->level = (short)f.RNG->Next(runtimePlayer.Level - 1, runtimePlayer.Level + 2);
@@ -89,7 +89,7 @@ namespace Quantum
                 character->point = (short)f.RNG->Next(runtimePlayer.Point * (1 - FP._0_10), runtimePlayer.Point * (1 + FP._0_20)).AsInt;
 
                 //Ability & Statistic
-                CharacterAbility characterAbility = (CharacterAbility)runtimePlayer.CharacterAbility;
+                CharacterAbility characterAbility = runtimePlayer.CharacterAbility;
 
                 character->Abilities.GlobalCooldown = FP._0_50 + FP._0_05;
                 character->Abilities.PostCastingDelayTimeLeft = 0;
@@ -213,7 +213,7 @@ namespace Quantum
                 //Statistic Ref
                 character->Statistic.LastHitCharacter = EntityRefCharacter.None;
                 character->Statistic.Team = playerIndex;
-                character->Statistic.CharacterStatistic = (CharacterStatistic)runtimePlayer.CharacterStatistic;
+                character->Statistic.CharacterStatistic = runtimePlayer.CharacterStatistic;
                 character->Statistic.StunDebuffs = 0;
                 character->Statistic.IsControlable = true;
 

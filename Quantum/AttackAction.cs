@@ -52,14 +52,14 @@ namespace Quantum {
         bool abilityUsed = false;
         // Dispatch compares the exact runtime type, so a subclass of one of these form specs
         // matches no branch and is never used.
-        var AbilityForm = randomAbility->AbilitySpec.AbilityFormSpec.Instance.GetType();
+        var abilityForm = randomAbility->AbilitySpec.AbilityFormSpec.Instance.GetType();
 
         // Invoke the appropriate method based on the type of the ability
-        if (AbilityForm == typeof(ProjectileFormSpec)) {
+        if (abilityForm == typeof(ProjectileFormSpec)) {
           abilityUsed = UseProjectileAbility(f, character, randomAbilityIndex);
-        } else if (AbilityForm == typeof(AreaOfEffectFormSpec)) {
+        } else if (abilityForm == typeof(AreaOfEffectFormSpec)) {
           abilityUsed = UseAoEAbility(f, character, randomAbilityIndex);
-        } else if (AbilityForm == typeof(DirectFormSpec)) {
+        } else if (abilityForm == typeof(DirectFormSpec)) {
           abilityUsed = UseDirectAbility(f, character, randomAbilityIndex);
         }
 
@@ -83,8 +83,6 @@ namespace Quantum {
     private unsafe bool UseProjectileAbility(Frame f, Character* character, int abilityIndex) {
       // Determine the target of the projectile - either the last hit target or the closest character
       Character* abilityTarget = null;
-      // The local copy is never read; the check below reads the field directly.
-      var lastHitTarget = character->LastHitTarget;
 
       // A stored last-hit target takes priority over proximity, so the character keeps firing at
       // whoever it last hit.
@@ -122,8 +120,6 @@ namespace Quantum {
       if (ability->AbilitySpec.Target == AbilityTarget.Self || ability->AbilitySpec.Target == AbilityTarget.Ally || ability->AbilitySpec.Target == AbilityTarget.Team) {
         abilityTarget = character;
       } else {
-        var lastHitTarget = character->LastHitTarget;
-
         if (character->LastHitTarget != EntityRefCharacter.None) {
           abilityTarget = f.GetCharacter(character->LastHitTarget);
         } else {
@@ -161,8 +157,6 @@ namespace Quantum {
       if (ability->AbilitySpec.Target == AbilityTarget.Self || ability->AbilitySpec.Target == AbilityTarget.Ally || ability->AbilitySpec.Target == AbilityTarget.Team) {
         abilityTarget = character;
       } else {
-        var lastHitTarget = character->LastHitTarget;
-
         if (character->LastHitTarget != EntityRefCharacter.None) {
           abilityTarget = f.GetCharacter(character->LastHitTarget);
         } else {

@@ -31,8 +31,6 @@ namespace Quantum {
     public override unsafe void AllocateBuffData(Frame f, Buff* buff) {
       // Effect-over-time objective: the buff system drives UpdateEffect on a tick schedule.
       buff->Fields.AffectedBuffObjective.ObjectiveType = BuffObjectiveType.EffectOverTime;
-      // The source character is looked up but not used below.
-      Character* character = f.GetCharacter(buff->Source);
 
       // Controls whether the first application happens on the tick the buff is created.
       buff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.ExecuteImmediate = ExecuteImmediate;
@@ -89,9 +87,9 @@ namespace Quantum {
       for (int i = 0; i < buffToApply.Count; i++) {
         // Each buff is applied with the original caster as its source, so superiority checks see
         // that caster.
-        f.Signals.ApplyBuff((BuffSpec)buffToApply[i], character->Transform2D.Position, casterCharacter, character);
+        f.Signals.ApplyBuff(buffToApply[i], character->Transform2D.Position, casterCharacter, character);
         // One event per applied buff, with value zero because no vital amount is involved.
-        f.Events.OnEffectAppliedFromBuff((EntityRefBuff)buff->EntityRef, 0, buff->Source, buff->Target);
+        f.Events.OnEffectAppliedFromBuff(buff->EntityRef, 0, buff->Source, buff->Target);
       }
     }
   }

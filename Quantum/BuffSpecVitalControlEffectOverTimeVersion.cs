@@ -88,7 +88,7 @@ namespace Quantum {
       // The same signal serves healing and damage; ControlType decides which.
       f.Signals.ControlVital(casterCharacter, character, TargetVital, ControlType, value, false, false);
       // Tells the view side which value was applied so it can show feedback.
-      f.Events.OnEffectAppliedFromBuff((EntityRefBuff)buff->EntityRef, value, buff->Source, buff->Target);
+      f.Events.OnEffectAppliedFromBuff(buff->EntityRef, value, buff->Source, buff->Target);
     }
   }
 

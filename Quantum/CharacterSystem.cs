@@ -31,7 +31,7 @@ namespace Quantum
             character->Prefab.Current = character->CharacterSpec.prefabName;
             character->NavMeshAgent.AgentConfig = character->CharacterSpec.AgentConfig.Instance;
 
-            CharacterAbility characterAbility = (CharacterAbility)runtimePlayer.CharacterAbility;
+            CharacterAbility characterAbility = runtimePlayer.CharacterAbility;
             character->Abilities.GlobalCooldown = characterAbility.GlobalCooldown;
             character->Abilities.IsAvailable = true;
             character->Abilities.CastingAbilityIndex = -1;

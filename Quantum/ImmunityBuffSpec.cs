@@ -60,7 +60,7 @@ namespace Quantum {
       }
 
       // Both durations are the configured values, so time already elapsed is not considered.
-      return ((ImmunityBuffSpec)orgBuff->BuffSpec).Duration > ((ImmunityBuffSpec)comparisonBuffSpec).Duration;
+      return orgBuff->BuffSpec.Duration > comparisonBuffSpec.Duration;
     }
   }
 }

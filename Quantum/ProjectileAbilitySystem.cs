@@ -65,7 +65,7 @@ namespace Quantum
                 // The hit event goes out for every hit that gets past the repeat-hit delay check.
                 f.Events.OnProjectileHit(character->Transform2D.Position, info.ContactNormal,
                     (AssetRefAbilityFormSpec)projectile->AbilitySpec.AbilityFormSpec, 
-                    projectile->Source, (EntityRefCharacter)character->EntityRef);
+                    projectile->Source, character->EntityRef);
 
                 // PenetratableCount is how many characters the projectile may still pass through;
                 // 1 means it is destroyed on the first hit.
@@ -94,18 +94,17 @@ namespace Quantum
                         reflectedProjectile->DynamicBody.InitDynamic(projectileSpec.Shape, FP._1);
                         reflectedProjectile->DynamicBody.IsTrigger = true;
                         reflectedProjectile->Prefab.Current = projectileSpec.PrefabName;
-                        Character* reflectCharacter = character;
                         reflectedProjectile->Transform2D.Position = dynamicHits[i].Point;
                         FPVector2 newDirection = FPVector2.Reflect(directionVector, dynamicHits[i].Normal);
                         reflectedProjectile->Transform2D.Rotation = FPVector2.RadiansSigned(FPVector2.Up, newDirection);
-                        reflectedProjectile->SpawnPosition = reflectCharacter->Transform2D.Position;
+                        reflectedProjectile->SpawnPosition = character->Transform2D.Position;
                         // ReflectionSpeed is a percentage: 50 makes the reflected projectile half
                         // the spec speed.
-                        FP reflectSpeed = reflectCharacter->Statistic.ReflectionSpeed * FP._0_01;
+                        FP reflectSpeed = character->Statistic.ReflectionSpeed * FP._0_01;
                         reflectedProjectile->DynamicBody.Velocity = (newDirection * projectileSpec.Speed) * reflectSpeed;
                         // The reflecting character becomes the source, so the bounced projectile
                         // hits its former owner's side and not the reflector.
-                        reflectedProjectile->Source = reflectCharacter->EntityRef;
+                        reflectedProjectile->Source = character->EntityRef;
                         reflectedProjectile->LifeTime = projectileSpec.LifeTime;
                         reflectedProjectile->PenetratableCount = projectileSpec.PenetratableCount;
                         reflectedProjectile->DuplicateEffectDelay = projectileSpec.DuplicateEffectDelay;

@@ -27,8 +27,6 @@ namespace Quantum {
     /// <param name="character">The character's data.</param>
     /// <returns>Returns true if there is a last hit target, otherwise false.</returns>
     private unsafe bool CheckIfRevengable(Frame f, Character* character) {
-      // The local copy is never read; the field is used directly below.
-      var LastHitTarget = character->LastHitTarget;
       if (character->LastHitTarget != EntityRefCharacter.None) {
         // Assumes the stored reference still resolves to a character; the dead flag is checked
         // rather than entity existence.

@@ -28,7 +28,7 @@ namespace Quantum
       // The new state's BeginActing runs before CurrentState is switched, so entry actions still
       // see the old state as current.
       nextState.Instance.EnterState(f, character);
-      character->FSM.CurrentState = (State)nextState;
+      character->FSM.CurrentState = nextState;
     }
 
   }

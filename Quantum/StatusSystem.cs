@@ -525,11 +525,11 @@ namespace Quantum
                 sb.Append($"[IsPermanent] " + buff->BuffSpec.IsPermanent).AppendLine();
                 sb.Append($"[TimeLeft] {buff->TimeLeft}").AppendLine();
 
-                if (buff->BuffSpec is StatModifyBuffSpec statModifyBuffSpec)
+                if (buff->BuffSpec is StatModifyBuffSpec)
                 {
                     DisplayStatsModifyBuffInfo(sb, buff);
                 }
-                else if (buff->BuffSpec is CrowdControlBuffSpec crowdControlBuffSpec)
+                else if (buff->BuffSpec is CrowdControlBuffSpec)
                 {
                     DisplayCrowdControlBuffInfo(sb, buff);
                 }
@@ -558,11 +558,11 @@ namespace Quantum
             sb.Append($"[IsPermanent] " + buff->BuffSpec.IsPermanent).AppendLine();
             sb.Append($"[TimeLeft] {buff->TimeLeft}").AppendLine();
 
-            if (buff->BuffSpec is StatModifyBuffSpec statModifyBuffSpec)
+            if (buff->BuffSpec is StatModifyBuffSpec)
             {
                 DisplayStatsModifyBuffInfo(sb, buff);
             }
-            else if (buff->BuffSpec is CrowdControlBuffSpec crowdControlBuffSpec)
+            else if (buff->BuffSpec is CrowdControlBuffSpec)
             {
                 DisplayCrowdControlBuffInfo(sb, buff);
             }

@@ -12,8 +12,6 @@ namespace Quantum {
     /// <param name="character">The character's data.</param>
     public override unsafe void BeginActing(Frame f, Character* character) {
 
-      // The looked-up mesh is never used; only the agent flag below has an effect.
-      NavMesh navmesh = f.Map.NavMeshes["NavMesh01"];
       // Only the internal _active flag is cleared; IsActive is left as it was, unlike in
       // DeadAction.
       character->NavMeshAgent._active = false;
