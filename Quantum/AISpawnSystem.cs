@@ -97,7 +97,7 @@ namespace Quantum
                 character->Abilities.CastingTimeLeft = 0;
                 character->Abilities.CastingAbilityIndex = -1;
 
-                List<int> abilList = new List<int>();
+                List<int> usedUltSpells = new List<int>();
 
                 for (int j = 0; j < character->Abilities.AbilitySocketsSize; j++)
                 {
@@ -110,15 +110,15 @@ namespace Quantum
                         string guid = characterAbility.Abilities[j].Guid;
                         string[] guidLv = guid.Split('_');
 
-                        var numbering = f.RNG->Next(0,ULTSpells.Length);
+                        var spellIndex = f.RNG->Next(0,ULTSpells.Length);
                         // Keeps the two ultimate sockets from drawing the same spell; the list has
                         // nine entries, so this always finishes.
-                        while (abilList.Contains(numbering))
+                        while (usedUltSpells.Contains(spellIndex))
                         {
-                            numbering = f.RNG->Next(0, ULTSpells.Length);
+                            spellIndex = f.RNG->Next(0, ULTSpells.Length);
                         }
-                        abilList.Add(numbering);
-                        guid = ULTSpells[numbering];
+                        usedUltSpells.Add(spellIndex);
+                        guid = ULTSpells[spellIndex];
 
                         // A guid such as "X_Lv4" gives level 4, and the AI gets level 3, 4 or 5,
                         // capped at 11; level 1 or lower adds no suffix, so the plain guid stands
@@ -150,8 +150,8 @@ namespace Quantum
                         string guid = characterAbility.Abilities[j].Guid;
                         string[] guidLv = guid.Split('_');
 
-                        var numbering = f.RNG->Next(0, ActiveSpells.Length);
-                        guid = ActiveSpells[numbering];
+                        var spellIndex = f.RNG->Next(0, ActiveSpells.Length);
+                        guid = ActiveSpells[spellIndex];
 
                         if (guidLv.Length > 1)
                         {
@@ -178,8 +178,8 @@ namespace Quantum
                         string guid = characterAbility.Abilities[j].Guid;
                         string[] guidLv = guid.Split('_');
 
-                        var numbering = f.RNG->Next(0, PassiveSpells.Length);
-                        guid = PassiveSpells[numbering];
+                        var spellIndex = f.RNG->Next(0, PassiveSpells.Length);
+                        guid = PassiveSpells[spellIndex];
 
                         if (guidLv.Length > 1)
                         {

@@ -22,12 +22,12 @@ namespace Quantum
 			// Drawing from the frame's RNG rather than System.Random keeps the roll identical on
 			// every client simulating this frame. Chance is clamped to at most 100 before the
 			// roll.
-			FP criticalChange = baseStatistic->BaseStats((int)StatName.eCriticalChance)->FinalValue;
-			if (criticalChange > 100)
-				criticalChange = 100;
+			FP criticalChance = baseStatistic->BaseStats((int)StatName.eCriticalChance)->FinalValue;
+			if (criticalChance > 100)
+				criticalChance = 100;
 
 			int randomInt = f.RNG->Next(0, 100);
-			isCritical = randomInt < criticalChange;
+			isCritical = randomInt < criticalChance;
 
 			/*
              * Calculate the base result
@@ -318,9 +318,9 @@ namespace Quantum
 		public FP ResourceConsumeStaticAmount;
 		public System.Collections.Generic.List<StatBasedCalculation> ResourceConsumeCalculation;
 
-        public unsafe bool CheckCondition(Frame f, Character* sourceCharacter, Character* targetCharacter, out AbilityFailedReason failedReson)
+        public unsafe bool CheckCondition(Frame f, Character* sourceCharacter, Character* targetCharacter, out AbilityFailedReason failedReason)
         {
-            return ((AbilityFormSpec)AbilityFormSpec).CheckCondition(f, this, sourceCharacter, targetCharacter, out failedReson);
+            return ((AbilityFormSpec)AbilityFormSpec).CheckCondition(f, this, sourceCharacter, targetCharacter, out failedReason);
         }
 
         public unsafe void Execute(Frame f, AbilitySocket* abilityUsed)

@@ -40,7 +40,7 @@ namespace Quantum {
       CharacterSpec characterSpec = character->CharacterSpec;
 
       // Determine the index of a random ability of the character
-      int randomAbilityIndex = f.RNG->Next(0, 4);
+      int randomAbilityIndex = f.RNG->Next(0, character->Abilities.AbilitySocketsSize);
       // The index is drawn from 0 to 3 inclusive, so exactly four sockets are read; a character
       // with fewer populated sockets would index past its abilities.
       var randomAbility = character->Abilities.AbilitySockets[randomAbilityIndex];

@@ -55,7 +55,7 @@ namespace Quantum
         {
             if (f.Global->State == GameState.Ready)
             {
-                var critetia = false;
+                var allHumansInScene = false;
                 if (f.PlayerCount == f.Global->ReadyPlayers)
                 {
                     var iterator = f.GetAllCharacters();
@@ -64,17 +64,17 @@ namespace Quantum
                         var character = iterator.Current;
                         if (!character->IsAI)
                         {
-                            // Stops at the first human not yet in the game scene; critetia holds
-                            // only when every human is in.
+                            // Stops at the first human not yet in the game scene; allHumansInScene
+                            // holds only when every human is in.
                             var input = f.GetPlayerInput((int)character->Player);
                             if (input == null || !input->IsInGameScene)
                             {
-                                critetia = false;
+                                allHumansInScene = false;
                                 break;
                             }
                             else
                             {
-                                critetia = true;
+                                allHumansInScene = true;
                             }
                         }
                     }
@@ -82,7 +82,7 @@ namespace Quantum
                     // The wait runs out after ten seconds even when some players never report
                     // being in the scene.
                     f.Global->GameStartCountDown -= f.DeltaTime;
-                    if (f.Global->GameStartCountDown < 0 || critetia)
+                    if (f.Global->GameStartCountDown < 0 || allHumansInScene)
                     {
                         // Reused as a three-second countdown before fighting starts.
                         f.Global->GameStartCountDown = 3;
@@ -110,17 +110,17 @@ namespace Quantum
             }
             else if (f.Global->State == GameState.GameOver)
             {
-                var ncIterator = f.GetAllCharacters();
-                while (ncIterator.Next())
+                var characterIterator = f.GetAllCharacters();
+                while (characterIterator.Next())
                 {
                     // Buffs are removed before the systems that tick them are disabled, so none
                     // stay stuck on a fighter.
-                    f.Signals.RemoveAllBuffs(ncIterator.Current);
+                    f.Signals.RemoveAllBuffs(characterIterator.Current);
                 }
-                var pIterator = f.GetAllProjectiles();
-                while (pIterator.Next())
+                var projectileIterator = f.GetAllProjectiles();
+                while (projectileIterator.Next())
                 {
-                    f.DestroyProjectile(pIterator.Current);
+                    f.DestroyProjectile(projectileIterator.Current);
                 }
                 // Freezes all gameplay, this system included, so the GameOver branch runs only
                 // once; the Completed state is never handled.

@@ -16,8 +16,8 @@ namespace Quantum
 
             if (info.StaticData.Tag != "Lava")
                 return;
-            var entityIndex = info.Entity->EntityRef.Type;
-            if (entityIndex != EntityTypes.Character) 
+            var entityType = info.Entity->EntityRef.Type;
+            if (entityType != EntityTypes.Character) 
                 return;
 
             var character = f.GetCharacter((EntityRefCharacter)info.Entity->EntityRef);
@@ -26,20 +26,20 @@ namespace Quantum
 
             // Walks the applied-buff list to check for the lava debuff, so a character standing on
             // lava is not given it again every frame.
-            var flag = false;
+            var hasLavaDebuff = false;
             var buffRef = character->Statistic.AppliedBuffs.Head;
             while (buffRef != EntityRefBuff.None)
             {
                 var buff = f.GetBuff(buffRef);
                 if (buff->BuffSpec.Guid == f.RuntimeConfig.LavaDebuff.Guid)
                 {
-                    flag = true;
+                    hasLavaDebuff = true;
                     break;
                 }
                 buffRef = buff->NextBuffRef;
             }
 
-            if (!flag)
+            if (!hasLavaDebuff)
             {
                 f.Signals.ApplyBuff(f.RuntimeConfig.LavaDebuff, character->Transform2D.Position, character, character);
             }

@@ -53,11 +53,11 @@ namespace Quantum
                 }
 
                 // apply ability effect
-                var effectSpecChips =
+                var abilityEffects =
                     ((AbilityFormSpec)projectile->AbilitySpec.AbilityFormSpec).AbilityEffects;
-                for (int j = 0; j < effectSpecChips.Count; j++)
+                for (int j = 0; j < abilityEffects.Count; j++)
                 {
-                    ((AbilityEffectSpec)effectSpecChips[j]).ApplyToTarget(f,
+                    ((AbilityEffectSpec)abilityEffects[j]).ApplyToTarget(f,
                         projectile->Transform2D.Position,
                         f.GetCharacter(projectile->Source), character);
                 }

@@ -376,52 +376,52 @@ namespace Quantum
         /// </summary>
         public override unsafe void Update(Frame frame)
         {
-            var buffIteratorAppliedBuffs = frame.GetAllBuffs();
-            while (buffIteratorAppliedBuffs.Next())
+            var buffIterator = frame.GetAllBuffs();
+            while (buffIterator.Next())
             {
-                var appliedBuffs = buffIteratorAppliedBuffs.Current;
+                var appliedBuff = buffIterator.Current;
 
                 // Permanent buffs never gets updates at all
-                if (appliedBuffs->BuffSpec.IsPermanent)
+                if (appliedBuff->BuffSpec.IsPermanent)
                     continue;
 
                 // If is an periodical effect, do it!
-                if (appliedBuffs->AffectedBuffObjective.ObjectiveType == BuffObjectiveType.EffectOverTime)
+                if (appliedBuff->AffectedBuffObjective.ObjectiveType == BuffObjectiveType.EffectOverTime)
                 {
-                    if (appliedBuffs->AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks < appliedBuffs->AffectedBuffObjective.ObjectiveData.EffectOverTime.TotalTick)
+                    if (appliedBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks < appliedBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.TotalTick)
                     {
                         // With ExecuteImmediate the first tick fires on the first update without
                         // waiting for an interval.
-                        if (appliedBuffs->AffectedBuffObjective.ObjectiveData.EffectOverTime.ExecuteImmediate && appliedBuffs->AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks == 0)
+                        if (appliedBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.ExecuteImmediate && appliedBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks == 0)
                         {
-                            appliedBuffs->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks += 1;
-                            appliedBuffs->BuffSpec.UpdateEffect(frame, appliedBuffs);
+                            appliedBuff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks += 1;
+                            appliedBuff->BuffSpec.UpdateEffect(frame, appliedBuff);
                         }
-                        else if (appliedBuffs->AffectedBuffObjective.ObjectiveData.EffectOverTime.ElapsedTime > appliedBuffs->AffectedBuffObjective.ObjectiveData.EffectOverTime.TimesBetweenTicks)
+                        else if (appliedBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.ElapsedTime > appliedBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.TimesBetweenTicks)
                         {
-                            appliedBuffs->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.ElapsedTime -= appliedBuffs->AffectedBuffObjective.ObjectiveData.EffectOverTime.TimesBetweenTicks;
-                            appliedBuffs->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks += 1;
-                            appliedBuffs->BuffSpec.UpdateEffect(frame, appliedBuffs);
+                            appliedBuff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.ElapsedTime -= appliedBuff->AffectedBuffObjective.ObjectiveData.EffectOverTime.TimesBetweenTicks;
+                            appliedBuff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.AppliedTicks += 1;
+                            appliedBuff->BuffSpec.UpdateEffect(frame, appliedBuff);
                         }
 
                         // Time accumulates only while ticks remain.
-                        appliedBuffs->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.ElapsedTime += frame.DeltaTime;
+                        appliedBuff->Fields.AffectedBuffObjective.ObjectiveData.EffectOverTime.ElapsedTime += frame.DeltaTime;
                     }
                     else
                     {
-                        if (appliedBuffs->TimeLeft < 0)
-                            RemoveBuff(frame, appliedBuffs, frame.GetCharacter(appliedBuffs->Target));
+                        if (appliedBuff->TimeLeft < 0)
+                            RemoveBuff(frame, appliedBuff, frame.GetCharacter(appliedBuff->Target));
                     }
                 }
                 else
                 {
-                    if (appliedBuffs->TimeLeft < 0)
-                        RemoveBuff(frame, appliedBuffs, frame.GetCharacter(appliedBuffs->Target));
+                    if (appliedBuff->TimeLeft < 0)
+                        RemoveBuff(frame, appliedBuff, frame.GetCharacter(appliedBuff->Target));
                 }
 
                 // Decremented after the expiry check, so a buff lasts one update past reaching
                 // zero.
-                appliedBuffs->TimeLeft -= frame.DeltaTime;
+                appliedBuff->TimeLeft -= frame.DeltaTime;
             }
         }
 
@@ -612,14 +612,14 @@ namespace Quantum
                 sb.Append($"    [StatModifier Value] {percentageStatModifiers[j].BaseValue}").AppendLine();
             }
 
-            List<AttributeData> pertageAttributesModifiers = ((StatModifyBuffSpec)buff->BuffSpec).AttributePercentageModifiers;
-            for (int j = 0; j < pertageAttributesModifiers.Count; j++)
+            List<AttributeData> percentageAttributesModifiers = ((StatModifyBuffSpec)buff->BuffSpec).AttributePercentageModifiers;
+            for (int j = 0; j < percentageAttributesModifiers.Count; j++)
             {
-                if (pertageAttributesModifiers[j].BaseValue == 0)
+                if (percentageAttributesModifiers[j].BaseValue == 0)
                     continue;
 
-                sb.Append($"    [AttributModifier Name] {pertageAttributesModifiers[j].AttributeName}").AppendLine();
-                sb.Append($"    [AttributModifier Value] {pertageAttributesModifiers[j].BaseValue}").AppendLine();
+                sb.Append($"    [AttributModifier Name] {percentageAttributesModifiers[j].AttributeName}").AppendLine();
+                sb.Append($"    [AttributModifier Value] {percentageAttributesModifiers[j].BaseValue}").AppendLine();
             }
 
             return sb;

@@ -29,7 +29,7 @@ namespace Quantum {
     /// <returns>Returns true if the character is in the ability cooldown period, otherwise false.</returns>
     private unsafe bool CheckIfInCooldown(Frame f, Character* character) {
       // Checks the same four sockets AttackAction draws from.
-      for (int i = 0; i < 4; i++) {
+      for (int i = 0; i < character->Abilities.AbilitySocketsSize; i++) {
         var ability = character->Abilities.AbilitySockets[i];
         // One ready socket is enough to end the wait; a cooldown of exactly zero counts as ready.
         if (ability->CooldownTimeLeft <= FP._0) {
