@@ -16,11 +16,11 @@ namespace Quantum
 		{
 			// Preallocates 1 MB so large frame dumps don't keep regrowing the buffer.
 			StringBuilder sb = new StringBuilder(1024 * 1024);
-			Calculate(sb, name, value, 0, new HashSet<object>(ReferenceEqualityComparer.Instance));
+			DumpValue(sb, name, value, 0, new HashSet<object>(ReferenceEqualityComparer.Instance));
 			return sb.ToString();
 		}
 
-		static void Calculate(StringBuilder sb, string name, object value, int depth, HashSet<object> path)
+		static void DumpValue(StringBuilder sb, string name, object value, int depth, HashSet<object> path)
 		{
 			if (value == null)
 			{
@@ -49,12 +49,12 @@ namespace Quantum
 				{
 					int i = 0;
 					foreach (var element in array)
-						Calculate(sb, "[" + i++ + "]", element, depth + 1, path);
+						DumpValue(sb, "[" + i++ + "]", element, depth + 1, path);
 				}
 				foreach (var fi in rt.Fields)
 				{
 					var childValue = fi.GetValue(value);
-					Calculate(sb, fi.Name, childValue, depth + 1, path);
+					DumpValue(sb, fi.Name, childValue, depth + 1, path);
 				}
 				path.Remove(value);
 			}
